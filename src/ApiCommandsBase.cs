@@ -6,7 +6,6 @@ using SelbeLix.WAP.VConnect.ApiClient.DataContracts.VM;
 using SelbeLix.WAP.VConnect.DataContracts;
 using SelbeLix.WAP.VConnect.DataContracts.VM;
 using SelbeLix.WAP.VConnect.Public.Contracts.Provider;
-using Microsoft.WindowsAzure.Management.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

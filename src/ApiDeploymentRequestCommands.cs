@@ -2,15 +2,12 @@
 
 using SelbeLix.Common.CommandLineParser;
 using SelbeLix.Operations.Common;
-using SelbeLix.WAP.Common.VConnect;
-using SelbeLix.WAP.Common.VConnect.Exceptions;
 using SelbeLix.WAP.VConnect.ApiClient;
 using SelbeLix.WAP.VConnect.DataContracts;
 using SelbeLix.WAP.VConnect.DataContracts.Deployments;
 using SelbeLix.WAP.VConnect.DataContracts.RequestManagement;
 using SelbeLix.WAP.VConnect.DataContracts.ResourceTemplates;
 using Microsoft.VisualBasic.FileIO;
-using Microsoft.WindowsAzure.Management.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -140,9 +140,13 @@ namespace VConnect
                 PropertyInfo prop = array[i];
                 if (!ignoreProps.Contains<string>(prop.Name))
                 {
-                    // Every header name is followed by a comma. For properties A and B the header
-                    // is "A,B,".
-                    rowStr = rowStr + prop.Name + ",";
+                    // Commas go between names, placed as in the rows below. For properties A and
+                    // B the header is "A,B".
+                    rowStr += prop.Name;
+                    if (i < array.Length - 1)
+                    {
+                        rowStr += ",";
+                    }
                 }
             }
             yield return rowStr;

@@ -138,9 +138,8 @@ namespace VConnect
                 {
                     continue;
                 }
-                // This writes property type names, not property names. Commas are placed by
-                // position in the full list, including skipped dictionaries.
-                str.Append(properties[i].PropertyType.Name);
+                // Commas are placed by position in the full list, including skipped dictionaries.
+                str.Append(properties[i].Name);
 
                 if (i < properties.Count - 1)
                 {

@@ -1,5 +1,4 @@
 using SelbeLix.WAP.VConnect.ApiClient;
-using SelbeLix.WAP.VConnect.DataContracts.TameApiRequest;
 using SelbeLix.WAP.VConnect.Public.Contracts;
 using System;
 using System.Collections.Generic;
