@@ -604,7 +604,7 @@ namespace VConnect
         [CommandLine(Group = "Admin Request Management")]
         public void DeleteRequestManagementConnection(Guid id)
         {
-            Writer.WriteLine("UpdateImapConnection");
+            Writer.WriteLine("DeleteRequestManagementConnection");
 
             GetAdminClient().DeleteRequestManagementConnection(id).Wait();
 
