@@ -181,7 +181,7 @@ namespace VConnect.Wap
             var c = GetTenantClient();
             var r = c.GetVirtualMachineAsync(SubscriptionId, vmConfigId).Result;
             var command = r.CustomCommands.FirstOrDefault(cmd => cmd.CommandId == commandId);
-            ObjectHelper.GetList(command);
+            Writer.WriteLine(ObjectHelper.GetList(command));
             Writer.WriteLine("\tCommand Parameters:");
             var cmdParams = new ParameterValues();
             // Only configurable parameters go into the generated file. Each is seeded with its

@@ -346,7 +346,7 @@ namespace VConnectServer
                 ResourceGroupName = (string)input["ResourceGroupName"], HostName = (string)connection["Cluster"], HostServerUrl = (string)connection["HostServerUrl"],
                 ConfigMemoryMB = (int)compute["MemoryMB"], ConfigNumCpu = (int)compute["CPUCores"], ConfigStatusString = "Provisioned",
                 RuntimePowerStateString = "poweredOff", TemplateParamValues = input["TemplateParamValues"], CustomCommands = template["CustomCommands"] ?? new JArray(),
-                OperationsTemplate = call.Body["OperationsTemplateJson"] == null ? null : JToken.Parse((string)call.Body["OperationsTemplateJson"])
+                OperationsTemplate = (string)call.Body["OperationsTemplateJson"] is string operations ? JToken.Parse(operations) : null
             }));
             Log(call, "INFO", "VM", vm["VMConfigDataId"], (string)vm["VMName"], string.Format("Created VM '{0}' from template '{1}'", vm["VMName"], template["Name"]));
             return new { Id = vm["VMConfigDataId"], CurrentState = vm["ConfigStatusString"], OperationStatus = "Completed" };
