@@ -282,9 +282,7 @@ namespace VConnect.Wap
             Writer.WriteLine($"{t.Name} --> Location: {t.Location}, Id: {t.Id}");
             if (t.Plan != null)
             {
-                // The labels here do not match the values: "Location" and "Id" both print
-                // Plan.Product.
-                Writer.WriteLine($"\t Plan Info: {t.Plan.Name} --> Location: {t.Plan.Product}, Id: {t.Plan.Product}");
+                Writer.WriteLine($"\t Plan Info: {t.Plan.Name} --> Publisher: {t.Plan.Publisher}, Product: {t.Plan.Product}");
             }
 
             if (t.OsDiskImage != null)
