@@ -28,15 +28,19 @@ namespace VConnect.Tests
         public string Endpoint => "http://127.0.0.1:" + Port + "/";
 
         /// <summary>Runs a command with the admin's endpoint and credentials.</summary>
-        public string Admin(params string[] args)
-        {
-            return Tool.Run(args.Concat(new[] { "/VConnectApiEndpoint:" + Endpoint, "/VConnectApiUserName:admin", "/VConnectApiPassword:vconnect" }).ToArray());
-        }
+        public string Admin(params string[] args) => Tool.Run(AdminArgs(args));
 
         /// <summary>Runs a tenant command directly against the endpoint, as the subscription's user.</summary>
-        public string Tenant(params string[] args)
+        public string Tenant(params string[] args) => Tool.Run(TenantArgs(args));
+
+        public string[] AdminArgs(params string[] args)
         {
-            return Admin(args.Concat(new[] { "/SubscriptionId:" + Subscription, "/SubscriptionUser:" + SubscriptionUser }).ToArray());
+            return args.Concat(new[] { "/VConnectApiEndpoint:" + Endpoint, "/VConnectApiUserName:admin", "/VConnectApiPassword:vconnect" }).ToArray();
+        }
+
+        public string[] TenantArgs(params string[] args)
+        {
+            return AdminArgs(args.Concat(new[] { "/SubscriptionId:" + Subscription, "/SubscriptionUser:" + SubscriptionUser }).ToArray());
         }
 
         public void Dispose()

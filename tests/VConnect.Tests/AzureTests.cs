@@ -48,20 +48,11 @@ namespace VConnect.Tests
                 api.Tenant("UpdateArmTemplateFromFile", "/templateId:2", "/name:store2b", "/templateFile:" + Path.Combine(folder, "template.json"), "/parametersFile:" + details);
                 string written = Path.Combine(folder, "written");
                 Directory.CreateDirectory(written);
-                string previous = Environment.CurrentDirectory;
-                try
-                {
-                    Environment.CurrentDirectory = written;
-                    string read = api.Tenant("GetTenantArmTemplate", "/templateId:2");
-                    Assert.Contains("Name: store2b, Template Id: 2", read);
-                    Assert.Contains("\t Parameters: store2b-parameters", read);
-                    Assert.Equal(Template, File.ReadAllText(Directory.GetFiles(written, "store2b2*.json").Single()));
-                    Assert.DoesNotContain("Parameters:", api.Tenant("GetTenantArmTemplate", "/templateId:1"));
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = previous;
-                }
+                string read = Tool.RunIn(written, api.TenantArgs("GetTenantArmTemplate", "/templateId:2"));
+                Assert.Contains("Name: store2b, Template Id: 2", read);
+                Assert.Contains("\t Parameters: store2b-parameters", read);
+                Assert.Equal(Template, File.ReadAllText(Directory.GetFiles(written, "store2b2*.json").Single()));
+                Assert.DoesNotContain("Parameters:", Tool.RunIn(written, api.TenantArgs("GetTenantArmTemplate", "/templateId:1")));
 
                 string options = api.Tenant("ListArmTemplateDeployOptions", "/resourceGroupId:1", "/subscriptionConnectionId:2");
                 Assert.Contains("\tEast US (eastus)", options);

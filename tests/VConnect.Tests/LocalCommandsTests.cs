@@ -60,23 +60,13 @@ namespace VConnect.Tests
         [Fact]
         public void WorkflowScriptsRunThroughSmoBatchByBatch()
         {
-            string previous = Environment.CurrentDirectory;
-            try
-            {
-                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                string store = Tool.Run("ConfigureWorkflowInstanceStore", "/dbServer:db1", "/dbName:vc", "/dbUser:sa", "/dbPassword:pw");
-                Assert.Contains("Completed Schema Creation Script: 4", store);
-                Assert.Contains("Completed Logic Script: 6", store);
-                Assert.Contains("Completed Schema Creation Script: 7", Tool.Run("ConfigureWorkflowTracking", "/dbServer:db1", "/dbName:vc", "/dbUser:sa", "/dbPassword:pw"));
-
-                Environment.CurrentDirectory = Tool.TempFolder();
-                string missing = Tool.Run("ConfigureWorkflowTracking", "/dbServer:db1", "/dbName:vc", "/dbUser:sa", "/dbPassword:pw");
-                Assert.Contains("Error executing command: System.IO.DirectoryNotFoundException", missing);
-            }
-            finally
-            {
-                Environment.CurrentDirectory = previous;
-            }
+            string[] db = { "/dbServer:db1", "/dbName:vc", "/dbUser:sa", "/dbPassword:pw" };
+            string store = Tool.RunIn(AppDomain.CurrentDomain.BaseDirectory, new[] { "ConfigureWorkflowInstanceStore" }.Concat(db).ToArray());
+            Assert.Contains("Completed Schema Creation Script: 4", store);
+            Assert.Contains("Completed Logic Script: 6", store);
+            string[] tracking = new[] { "ConfigureWorkflowTracking" }.Concat(db).ToArray();
+            Assert.Contains("Completed Schema Creation Script: 7", Tool.RunIn(AppDomain.CurrentDomain.BaseDirectory, tracking));
+            Assert.Contains("Error executing command: System.IO.DirectoryNotFoundException", Tool.RunIn(Tool.TempFolder(), tracking));
         }
     }
 }

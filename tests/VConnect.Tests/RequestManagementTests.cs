@@ -93,17 +93,8 @@ namespace VConnect.Tests
                 File.WriteAllText(xaml, "<Activity />");
                 Assert.Contains("Created Definition Successfully. Id: 4", api.Admin("AddXamlWorkflowDefinition", "/name:X", "/version:1", "/xamlFileName:" + xaml));
                 api.Admin("UpdateXamlWorkflowDefinition", "/id:4", "/name:X", "/version:2", "/xamlFileName:" + xaml);
-                string previous = Environment.CurrentDirectory;
-                try
-                {
-                    Environment.CurrentDirectory = folder;
-                    Assert.Contains("Id: 4, X, 2", api.Admin("GetXamlWorkflowDefinition", "/id:4"));
-                    Assert.Equal("<Activity />", File.ReadAllText(Directory.GetFiles(folder, "Xaml-Workflow*.xaml").Single()));
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = previous;
-                }
+                Assert.Contains("Id: 4, X, 2", Tool.RunIn(folder, api.AdminArgs("GetXamlWorkflowDefinition", "/id:4")));
+                Assert.Equal("<Activity />", File.ReadAllText(Directory.GetFiles(folder, "Xaml-Workflow*.xaml").Single()));
                 api.Admin("DeleteWorkflowDefinition", "/id:4");
                 string definitions = api.Admin("GetWorkflowDefinitions");
                 Assert.Contains("Id: 3, Wf, 2.1", definitions);

@@ -12,21 +12,6 @@ namespace VConnect.Tests
         private const string TestCertificate =
             "MIICEDCCAXmgAwIBAgIULN/EnBsn532n0SG7xrxiD6SEvdgwDQYJKoZIhvcNAQELBQAwGTEXMBUGA1UEAwwOVkNvbm5lY3QgVGVzdHMwIBcNMjYxMjEzMTAyNzIxWhgPMjEyNjExMTkxMDI3MjFaMBkxFzAVBgNVBAMMDlZDb25uZWN0IFRlc3RzMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQC2Mlp2356bbnJqnFzS4IXCBuZ/cxg9Y6tXphVt4esMU2Cb1CO7Mkykw1ofDBo7zqDg5Hj4+n+xy+olR5hWnK9E+dcxvTfkYuIWF/al77AmeB/Hs41+xIN2vGCFb1ME2/6Od0q8TDLNSAP/RIwDi6wMmbFkjV5l8HiwoWT3ODAPhQIDAQABo1MwUTAdBgNVHQ4EFgQUJT2C79YgfNnze+Jl26c8COYfSJAwHwYDVR0jBBgwFoAUJT2C79YgfNnze+Jl26c8COYfSJAwDwYDVR0TAQH/BAUwAwEB/zANBgkqhkiG9w0BAQsFAAOBgQBqfKISS8V3nd2JXeZVNws8ZYlxYZZlN6PFamPV/5ls3WTOfYd32ha2g3wUBRXUOqqNztguZzrm6PjbUf/Z69Re911LSpQZqFvrEdnmku8yzYI/spQPQ3bzT5ySlmsdyR5qQf56nBQTielqCmVwHQtQM/3R1Sj5hu5Au+iABHmZ9w==";
 
-        /// <summary>Runs a command from a new temporary folder, where the files that it writes land.</summary>
-        private static string InFolder(string folder, Func<string> run)
-        {
-            string previous = Environment.CurrentDirectory;
-            try
-            {
-                Environment.CurrentDirectory = folder;
-                return run();
-            }
-            finally
-            {
-                Environment.CurrentDirectory = previous;
-            }
-        }
-
         [Fact]
         public void SubscriptionConnectionsAndResourceGroupsAreListed()
         {
@@ -43,7 +28,7 @@ namespace VConnect.Tests
             using (var api = new Api())
             {
                 string folder = Tool.TempFolder();
-                InFolder(folder, () => api.Tenant("CreateParametersFile", "/subscriptionConnectionId:1", "/vmTemplateId:1"));
+                Tool.RunIn(folder, api.TenantArgs("CreateParametersFile", "/subscriptionConnectionId:1", "/vmTemplateId:1"));
                 string parameters = File.ReadAllText(Path.Combine(folder, "Windows2016-parameters.json"));
                 Assert.Contains("\"Value\": \"UTC\"", parameters);
                 Assert.DoesNotContain("folder", parameters);

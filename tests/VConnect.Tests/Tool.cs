@@ -25,6 +25,21 @@ namespace VConnect.Tests
             return output.ToString();
         }
 
+        /// <summary>Runs the program from the given folder, where the files that a command writes land.</summary>
+        public static string RunIn(string folder, params string[] args)
+        {
+            string previous = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = folder;
+                return Run(args);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+            }
+        }
+
         /// <summary>A new empty folder for the files that a command reads or writes.</summary>
         public static string TempFolder()
         {
