@@ -185,23 +185,22 @@ namespace VConnectServer
                     }
                     return handler(call);
                 }
-                switch (call.Method)
+                if (call.Method == "GET")
                 {
-                    case "GET":
-                        return call.Id == null ? (object)Matching(call, call.Collection).ToList() : Find(call, call.Collection, call.Id);
-                    case "POST":
-                        return Upsert(call, call.Collection, call.Body);
-                    case "PUT":
-                        var targets = call.Id == null ? Matching(call, call.Collection).ToList() : new List<JObject> { Find(call, call.Collection, call.Id) };
-                        targets.ForEach(t => t.Merge(call.Body, MergeSettings));
-                        return call.Id == null ? (object)targets : targets[0];
-                    case "DELETE":
-                        var doomed = call.Id == null ? Matching(call, call.Collection).ToList() : new List<JObject> { Find(call, call.Collection, call.Id) };
-                        doomed.ForEach(d => d.Remove());
-                        return doomed.Count;
-                    default:
-                        throw new ApiException(405, "Method not allowed: " + call.Method);
+                    return call.Id == null ? (object)Matching(call, call.Collection).ToList() : Find(call, call.Collection, call.Id);
                 }
+                if (call.Method == "POST")
+                {
+                    return Upsert(call, call.Collection, call.Body);
+                }
+                var targets = call.Id == null ? Matching(call, call.Collection).ToList() : new List<JObject> { Find(call, call.Collection, call.Id) };
+                if (call.Method == "PUT")
+                {
+                    targets.ForEach(t => t.Merge(call.Body, MergeSettings));
+                    return call.Id == null ? (object)targets : targets[0];
+                }
+                targets.ForEach(t => t.Remove());
+                return targets.Count;
             }
         }
 
