@@ -1,7 +1,6 @@
 // Plain stand-in for SQL Server Management Objects: SQL Server cannot run on these machines and SMO
 // does not run on Mono. ExecuteNonQuery splits the script into its GO batches and touches no
 // database.
-using System;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -284,11 +284,15 @@ namespace VConnectServer
             return string.Compare(token.ToString(), value, StringComparison.OrdinalIgnoreCase);
         }
 
+        private JObject Lookup(Call call, string collection, string id) => Visible(call, collection).FirstOrDefault(i => Compare(i[Key(collection)], id) == 0);
+
         private JObject Find(Call call, string collection, string id)
         {
-            return Visible(call, collection).FirstOrDefault(i => Compare(i[Key(collection)], id) == 0)
-                ?? throw new ApiException(404, string.Format("Not found: {0}/{1}", collection, id));
+            return Lookup(call, collection, id) ?? throw new ApiException(404, string.Format("Not found: {0}/{1}", collection, id));
         }
+
+        /// <summary>The subscription user that the call names, or else the admin.</summary>
+        private string UserOf(Call call) => call.User ?? (string)data["admin"]["userName"];
 
         /// <summary>
         /// Updates the item with the body's key, or adds the body, giving it the next id (or a new
@@ -299,7 +303,7 @@ namespace VConnectServer
             string key = Key(collection);
             string given = (string)body[key];
             bool isEmpty = string.IsNullOrEmpty(given) || given == "0" || given == Guid.Empty.ToString();
-            var existing = isEmpty ? null : Visible(call, collection).FirstOrDefault(i => Compare(i[key], given) == 0);
+            var existing = isEmpty ? null : Lookup(call, collection, given);
             if (existing != null)
             {
                 existing.Merge(body, MergeSettings);
@@ -325,7 +329,7 @@ namespace VConnectServer
             Upsert(new Call(), "operationLogs", JObject.FromObject(new
             {
                 PreviousOpId = previous?["Id"], Timestamp = DateTime.UtcNow, LogLevel = level, ResourceType = resourceType, ResourceId = resourceId.ToString(), ResourceName = resourceName,
-                SubscriptionId = call.Scope, UserId = call.User ?? (string)data["admin"]["userName"], ServerName = Environment.MachineName, OpMessage = message
+                SubscriptionId = call.Scope, UserId = UserOf(call), ServerName = Environment.MachineName, OpMessage = message
             }));
         }
 
@@ -497,7 +501,7 @@ namespace VConnectServer
                 .Concat(((JObject)template["parameters"] ?? new JObject()).Properties().Select(p => new { p.Name, DataType = (string)p.Value["type"], Data = (string)p.Value["defaultValue"] }));
             var form = Upsert(call, "requestForms", JObject.FromObject(new
             {
-                Title = "Deployment Request: " + name, FormState = "Submitted", FormStateMessages = "", SubmittedByUserId = call.User ?? (string)data["admin"]["userName"],
+                Title = "Deployment Request: " + name, FormState = "Submitted", FormStateMessages = "", SubmittedByUserId = UserOf(call),
                 RequestDefinitionId = (long?)setting?["Value"] ?? 0, SubmittedDate = DateTime.UtcNow, RequestStatus = "Pending", RequestStatusMessages = "Waiting for approval",
                 Fields = fields,
                 Attachments = new[] { new { AttachmentId = 1, Name = "template.json", AttachmentCategory = "Template", AttachmentFileType = "application/json", Url = "" } }
@@ -562,7 +566,7 @@ namespace VConnectServer
         {
             prompt["Response"] = response;
             prompt["ResponseReason"] = reason;
-            prompt["RespondedUserId"] = call.User ?? (string)data["admin"]["userName"];
+            prompt["RespondedUserId"] = UserOf(call);
             prompt["RespondedTime"] = DateTime.UtcNow;
             prompt["StateString"] = "Completed";
         }
@@ -682,7 +686,7 @@ namespace VConnectServer
             }
             Upsert(call, "azureResourceGroups", JObject.FromObject(new
             {
-                Name = name, Location = location, Status = "Succeeded", Tags = new Dictionary<string, string> { ["createdBy"] = call.User ?? (string)data["admin"]["userName"] },
+                Name = name, Location = location, Status = "Succeeded", Tags = new Dictionary<string, string> { ["createdBy"] = UserOf(call) },
                 ResourceGroupId = call.Body["ResourceGroupId"], SubscriptionConnectionId = call.Body["SubscriptionConnectionId"]
             }));
             return Response(true, null, string.Format("Created '{0}' in {1}", name, location));
