@@ -65,7 +65,7 @@ namespace VConnect
             // ExportToFileName, the CSV rows go to Writer instead of a file.
             if (ExportToCsv)
             {
-                IEnumerable<string> csvStrings = this.ExportCSV(data);
+                IEnumerable<string> csvStrings = this.ExportCSV(data, ignoreProps);
                 if (!string.IsNullOrEmpty(ExportToFileName))
                 {
                     this.Print(csvStrings, this.ExportToFileName);

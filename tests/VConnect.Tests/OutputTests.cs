@@ -10,9 +10,10 @@ namespace VConnect.Tests
         {
             public string Name { get; set; }
             public int Size { get; set; }
+            public string Owner { get; set; }
         }
 
-        private static readonly List<Row> Rows = new List<Row> { new Row { Name = "a", Size = 1 }, new Row { Name = "b", Size = 2 } };
+        private static readonly List<Row> Rows = new List<Row> { new Row { Name = "a", Size = 1, Owner = "x" }, new Row { Name = "b", Size = 2, Owner = "y" } };
 
         [Fact]
         public void ProcessPrintsATableByDefault()
@@ -25,11 +26,11 @@ namespace VConnect.Tests
         }
 
         [Fact]
-        public void ProcessWritesCsvWithAHeaderLikeItsRows()
+        public void ProcessWritesCsvWithAHeaderLikeItsRowsAndLeavesOutIgnoredProperties()
         {
             var output = new StringWriter();
-            new CommandLineBase { Writer = output, ExportToCsv = true }.Process("Rows", Rows);
-            Assert.Equal("Name,Size\n\"a\",1\n\"b\",2\n", output.ToString().Replace("\r", ""));
+            new CommandLineBase { Writer = output, ExportToCsv = true }.Process("Rows", Rows, "Size");
+            Assert.Equal("Name,Owner\n\"a\",\"x\"\n\"b\",\"y\"\n", output.ToString().Replace("\r", ""));
         }
 
         [Fact]
@@ -39,13 +40,13 @@ namespace VConnect.Tests
             var output = new StringWriter();
             new CommandLineBase { Writer = output, ExportToCsv = true, ExportToFileName = file }.Process("Rows", Rows);
             Assert.Contains("Total Rows: 3", output.ToString());
-            Assert.Equal(new[] { "Name,Size", "\"a\",1", "\"b\",2" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "Name,Size,Owner", "\"a\",1,\"x\"", "\"b\",2,\"y\"" }, File.ReadAllLines(file));
         }
 
         [Fact]
         public void CsvHeaderNamesTheProperties()
         {
-            Assert.Equal("Name,Size", ObjectHelper.GetCsvHeader(Rows[0]));
+            Assert.Equal("Name,Size,Owner", ObjectHelper.GetCsvHeader(Rows[0]));
         }
     }
 }
