@@ -229,6 +229,10 @@ namespace VConnect.Wap
                 HostServerUrl = r.HostServerUrl,
                 VMConfigId = r.VMConfigDataId
             };
+            if (string.IsNullOrEmpty(parameterFileName))
+            {
+                parameterFileName = $"{r.CustomCommands.FirstOrDefault(cmd => cmd.CommandId == commandId).name}-parameters.json";
+            }
             var paramValues = new ParameterValues();
             // The file is read as the same JSON array of ParamVal objects that
             // TenantCustomCommandDetails generates. Edited values from that file are what get

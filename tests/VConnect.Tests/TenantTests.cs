@@ -70,11 +70,11 @@ namespace VConnect.Tests
             {
                 Assert.Contains("2\tRestart Service", api.Tenant("TenantListCustomCommands", "/vmConfigId:1"));
                 string folder = Tool.TempFolder();
-                string file = Path.Combine(folder, "resize.json");
-                string details = api.Tenant("TenantCustomCommandDetails", "/vmConfigId:1", "/commandId:1", "/parameterFileName:" + file);
+                string file = Path.Combine(folder, "resize-disk-parameters.json");
+                string details = Tool.RunIn(folder, api.TenantArgs("TenantCustomCommandDetails", "/vmConfigId:1", "/commandId:1"));
                 Assert.Contains("name: resize-disk", details);
                 Assert.Contains("DisplayName: Resize Disk", details);
-                Assert.Contains("Message: Missing values for: sizeGB", api.Tenant("TenantExecuteCustomCommand", "/vmConfigId:1", "/commandId:1", "/parameterFileName:" + file));
+                Assert.Contains("Message: Missing values for: sizeGB", Tool.RunIn(folder, api.TenantArgs("TenantExecuteCustomCommand", "/vmConfigId:1", "/commandId:1")));
                 File.WriteAllText(file, File.ReadAllText(file).Replace("\"Value\": \"\"", "\"Value\": \"250\""));
                 Assert.Contains("Message: Resize Disk ran on 'web01' with diskNumber=0, sizeGB=250", api.Tenant("TenantExecuteCustomCommand", "/vmConfigId:1", "/commandId:1", "/parameterFileName:" + file));
             }
