@@ -498,7 +498,7 @@ namespace VConnectServer
             var setting = Items("appSettings").FirstOrDefault(s => (string)s["Id"] == "RequestManagementSettings/DeploymentRequestApproval.DefaultRequestDefinitionId");
             string name = (string)call.Body["DeploymentName"] ?? "deployment-" + NextId("deploymentRequests");
             var fields = new[] { new { Name = "ResourceGroupName", DataType = "String", Data = (string)call.Body["ResourceGroupName"] }, new { Name = "DeploymentName", DataType = "String", Data = name } }
-                .Concat(((JObject)template["parameters"] ?? new JObject()).Properties().Select(p => new { p.Name, DataType = (string)p.Value["type"], Data = (string)p.Value["defaultValue"] }));
+                .Concat(((JObject)template["parameters"] ?? new JObject()).Properties().Select(p => new { p.Name, DataType = (string)p.Value["type"], Data = DefaultText(p.Value) }));
             var form = Upsert(call, "requestForms", JObject.FromObject(new
             {
                 Title = "Deployment Request: " + name, FormState = "Submitted", FormStateMessages = "", SubmittedByUserId = UserOf(call),
@@ -621,11 +621,15 @@ namespace VConnectServer
             {
                 p.Name,
                 Type = p.Value["allowedValues"] != null ? "Option" : (string)p.Value["type"],
-                DefaultValue = (string)p.Value["defaultValue"],
-                IsConfigurable = !((string)p.Value["defaultValue"] ?? "").StartsWith("["),
+                DefaultValue = DefaultText(p.Value),
+                IsConfigurable = !(p.Value["defaultValue"] is JValue d && ((string)d ?? "").StartsWith("[")),
                 OptionValues = p.Value["allowedValues"]?.ToDictionary(v => (string)v, v => (string)v)
             }));
         }
+
+        /// <summary>A parameter's default as text: an array or object default is carried as its JSON.</summary>
+        private static string DefaultText(JToken parameter) =>
+            parameter["defaultValue"] is JContainer json ? json.ToString(Formatting.None) : (string)parameter["defaultValue"];
 
         /// <summary>
         /// Fails when a configurable parameter has neither a value nor a default; else creates the

@@ -8,7 +8,7 @@ namespace VConnect.Tests
     public class AzureTests
     {
         private const string Template = "{\"parameters\":{\"storageAccountName\":{\"type\":\"string\"},\"skuName\":{\"type\":\"string\",\"defaultValue\":\"Standard_LRS\",\"allowedValues\":[\"Standard_LRS\",\"Standard_GRS\"]},"
-            + "\"location\":{\"type\":\"string\",\"defaultValue\":\"[resourceGroup().location]\"}},\"resources\":[{\"type\":\"Microsoft.Storage/storageAccounts\",\"name\":\"[parameters('storageAccountName')]\"}]}";
+            + "\"location\":{\"type\":\"string\",\"defaultValue\":\"[resourceGroup().location]\"},\"addressPrefixes\":{\"type\":\"array\",\"defaultValue\":[\"10.0.0.0/16\"]}},\"resources\":[{\"type\":\"Microsoft.Storage/storageAccounts\",\"name\":\"[parameters('storageAccountName')]\"}]}";
 
         [Fact]
         public void ArmTemplateFilesAreCheckedBeforeAnyRequest()
@@ -37,6 +37,7 @@ namespace VConnect.Tests
                 string parameters = api.Tenant("ListArmTemplateParamDef", "/templateId:2");
                 Assert.Contains("\tName: 'skuName'. \tType: 'Option'. \tDefault: 'Standard_LRS'", parameters);
                 Assert.Contains("\t\t\tStandard_GRS = 'Standard_GRS'", parameters);
+                Assert.Contains("\tName: 'addressPrefixes'. \tType: 'array'. \tDefault: '[\"10.0.0.0/16\"]'", parameters);
 
                 string details = Path.Combine(folder, "details.json");
                 api.Tenant("CreateArmTemplateParametersFile", "/templateId:2", "/fileName:" + details);
@@ -44,6 +45,7 @@ namespace VConnect.Tests
                 string input = Path.Combine(folder, "input.json");
                 api.Tenant("CreateArmTemplateParametersInputFile", "/templateId:2", "/fileName:" + input);
                 Assert.DoesNotContain("location", File.ReadAllText(input));
+                Assert.Contains("\"Value\": \"[\\\"10.0.0.0/16\\\"]\"", File.ReadAllText(input));
 
                 api.Tenant("UpdateArmTemplateFromFile", "/templateId:2", "/name:store2b", "/templateFile:" + Path.Combine(folder, "template.json"), "/parametersFile:" + details);
                 string written = Path.Combine(folder, "written");
