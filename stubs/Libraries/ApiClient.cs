@@ -112,7 +112,7 @@ namespace SelbeLix.WAP.VConnect.ApiClient
         protected static string UserPrompts(string userId, bool isPending, DateTime? startTime, long startIndex, int top)
         {
             return "prompts" + Q("RequestedUserId", userId, isPending ? "StateString" : "not.StateString", "Pending",
-                "min.RequestedTime", startTime, "$skip", startIndex, "$top", top);
+                "min.RequestedTime", startTime, "$desc", "RequestedTime", "$skip", startIndex, "$top", top);
         }
     }
 

@@ -75,10 +75,10 @@ namespace VConnect.Tests
                 string completed = api.Admin("GetCompletedUserPrompts", "/userId:owner@contoso.example", "/startIndex:0", "/top:10");
                 Assert.Contains("Response: Approve, Responded By: owner@contoso.example", completed);
                 Assert.Contains("\t\tResponseReason: 'Sized as agreed'", completed);
-                Assert.Contains("Review deployment 'db-tier' (Tier2)", completed);
+                Assert.InRange(completed.IndexOf("Review deployment 'db-tier' (Tier2)"), 0, completed.IndexOf("Approve deployment 'db-tier' (Tier1)"));
                 string page = api.Admin("GetCompletedUserPrompts", "/userId:owner@contoso.example", "/startIndex:1", "/top:1");
-                Assert.Contains("Review deployment 'db-tier'", page);
-                Assert.DoesNotContain("Approve deployment 'db-tier'", page);
+                Assert.Contains("Approve deployment 'db-tier'", page);
+                Assert.DoesNotContain("Review deployment 'db-tier'", page);
                 Assert.DoesNotContain("Approve deployment 'db-tier'", api.Admin("GetCompletedUserPrompts", "/userId:owner@contoso.example", "/startIndex:0", "/top:10", "/startTime:2026-11-21"));
             }
         }
