@@ -948,7 +948,7 @@ namespace VConnect
                 return;
             }
 
-            var updated = client.AddXamlWorkflowDefinition(
+            var updated = client.UpdateXamlWorkflowDefinition(
                 new XamlWorkflowDefinition()
                 {
                     Id = id,

@@ -224,6 +224,8 @@ namespace SelbeLix.WAP.VConnect.ApiClient
 
         public Task<XamlWorkflowDefinition> AddXamlWorkflowDefinition(XamlWorkflowDefinition definition) => Post<XamlWorkflowDefinition>("workflowDefinitions", definition);
 
+        public Task<XamlWorkflowDefinition> UpdateXamlWorkflowDefinition(XamlWorkflowDefinition definition) => Put<XamlWorkflowDefinition>("workflowDefinitions/" + definition.Id, definition);
+
         public Task DeleteWorkflowDefinition(long id) => Delete("workflowDefinitions/" + id);
 
         public Task<List<RequestFormDefinition>> GetRequestFormDefinitions() => Get<List<RequestFormDefinition>>("requestFormDefinitions");

@@ -93,6 +93,7 @@ namespace VConnect.Tests
                 File.WriteAllText(xaml, "<Activity />");
                 Assert.Contains("Created Definition Successfully. Id: 4", api.Admin("AddXamlWorkflowDefinition", "/name:X", "/version:1", "/xamlFileName:" + xaml));
                 api.Admin("UpdateXamlWorkflowDefinition", "/id:4", "/name:X", "/version:2", "/xamlFileName:" + xaml);
+                Assert.DoesNotContain("Updated Definition Successfully", api.Admin("UpdateXamlWorkflowDefinition", "/id:99", "/name:X", "/version:3", "/xamlFileName:" + xaml));
                 Assert.Contains("Id: 4, X, 2", Tool.RunIn(folder, api.AdminArgs("GetXamlWorkflowDefinition", "/id:4")));
                 Assert.Equal("<Activity />", File.ReadAllText(Directory.GetFiles(folder, "Xaml-Workflow*.xaml").Single()));
                 api.Admin("DeleteWorkflowDefinition", "/id:4");
