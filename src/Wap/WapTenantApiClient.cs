@@ -34,7 +34,7 @@ namespace VConnect.Wap
         {
             get
             {
-                return new Uri(string.Format("{0}/{1}", _managementEndpoint, _subscription.SubscriptionId));
+                return new Uri(string.Format("{0}/{1}", _managementEndpoint.TrimEnd('/'), _subscription.SubscriptionId));
             }
         }
 

@@ -141,7 +141,7 @@ namespace VConnect.Tests
                     Assert.Contains("Connecting via WAP Endpoint:", output);
                     Assert.Contains("Build\t4\tbuild01", output);
                     Assert.DoesNotContain("web01", output);
-                    Assert.Contains("Approve deployment 'web-tier' (Tier1)", Tool.Run("GetTenantPendingUserPrompts", "/startIndex:0", "/top:5", wap,
+                    Assert.Contains("Approve deployment 'web-tier' (Tier1)", Tool.Run("GetTenantPendingUserPrompts", "/startIndex:0", "/top:5", wap + "/",
                         "/MgmtCertThumbprint:" + certificate.Thumbprint, "/SubscriptionId:" + Api.Subscription, "/SubscriptionUser:" + Api.SubscriptionUser));
                     Assert.Contains("Management certificate with thumbprint 'ABCDEF' not found", Tool.Run("TenantListVm", wap, "/MgmtCertThumbprint:ABCDEF", "/SubscriptionId:" + Api.Subscription));
                 }
