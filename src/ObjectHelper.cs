@@ -101,13 +101,15 @@ namespace VConnect
                 {
                     continue;
                 }
-                // A List<string> value first gets the comma-separated text of the list object's
-                // own public properties. Its own string form is then appended on the next line.
+                // A List<string> value is written as its elements joined by ", ", as GetList does.
                 if (property.PropertyType == typeof (List<string>))
                 {
-                    str.Append(GetCsv(property.GetValue(obj)));
+                    str.Append(string.Join(", ", property.GetValue(obj) as List<string> ?? new List<string>()));
                 }
-                str.Append(string.Format("{0}", property.GetValue(obj)));
+                else
+                {
+                    str.Append(string.Format("{0}", property.GetValue(obj)));
+                }
                 // The separator goes after every written value until the count reaches the last
                 // requested name. The count only rises for names that were found, so a skipped
                 // name changes where separators fall.
@@ -138,13 +140,14 @@ namespace VConnect
                 {
                     continue;
                 }
-                // Commas are placed by position in the full list, including skipped dictionaries.
-                str.Append(properties[i].Name);
-
-                if (i < properties.Count - 1)
+                // A comma goes before every name but the first written, so skipped dictionaries
+                // leave none behind.
+                if (str.Length > 0)
                 {
                     str.Append(",");
                 }
+
+                str.Append(properties[i].Name);
             }
 
             return str.ToString();

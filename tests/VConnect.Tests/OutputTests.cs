@@ -13,6 +13,13 @@ namespace VConnect.Tests
             public string Owner { get; set; }
         }
 
+        public class Tagged
+        {
+            public string Name { get; set; }
+            public List<string> Labels { get; set; }
+            public Dictionary<string, string> Tags { get; set; }
+        }
+
         private static readonly List<Row> Rows = new List<Row> { new Row { Name = "a", Size = 1, Owner = "x" }, new Row { Name = "b", Size = 2, Owner = "y" } };
 
         [Fact]
@@ -47,6 +54,15 @@ namespace VConnect.Tests
         public void CsvHeaderNamesTheProperties()
         {
             Assert.Equal("Name,Size,Owner", ObjectHelper.GetCsvHeader(Rows[0]));
+            Assert.Equal("Name,Labels", ObjectHelper.GetCsvHeader(new Tagged()));
+        }
+
+        [Fact]
+        public void TableRowsListTheElementsOfAListOfStrings()
+        {
+            var output = new StringWriter();
+            ObjectHelper.PrintTable(output, new List<Tagged> { new Tagged { Name = "a", Labels = new List<string> { "x", "y" } }, new Tagged { Name = "b" } }, "Name", "Labels");
+            Assert.Contains("\na\tx, y\nb\t\n", output.ToString().Replace("\r", ""));
         }
     }
 }
