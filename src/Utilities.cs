@@ -59,20 +59,23 @@ namespace VConnect
             // started from the folder that holds Workflows.
             var applyScript = File.ReadAllText(@"Workflows\SqlStore\SqlWorkflowInstanceStoreSchema.sql");
 
-            Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(new SqlConnection(connectionString)));
+            using (var connection = new SqlConnection(connectionString))
+            {
+                Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(connection));
 
-            Writer.WriteLine("Executing Schema Creation Script...");
+                Writer.WriteLine("Executing Schema Creation Script...");
 
-            // SMO's ExecuteNonQuery splits the script on GO separators, which a plain SqlCommand
-            // would reject. If this throws, the logic script below is never run.
-            var result = server.ConnectionContext.ExecuteNonQuery(applyScript);
-            Writer.WriteLine($"Completed Schema Creation Script: {result}");
+                // SMO's ExecuteNonQuery splits the script on GO separators, which a plain SqlCommand
+                // would reject. If this throws, the logic script below is never run.
+                var result = server.ConnectionContext.ExecuteNonQuery(applyScript);
+                Writer.WriteLine($"Completed Schema Creation Script: {result}");
 
 
-            Writer.WriteLine("\r\nExecuting Logic Script...");
-            var logicScript = File.ReadAllText(@"Workflows\SqlStore\SqlWorkflowInstanceStoreLogic.sql");
-            var resultL = server.ConnectionContext.ExecuteNonQuery(logicScript);
-            Writer.WriteLine($"Completed Logic Script: {resultL}");
+                Writer.WriteLine("\r\nExecuting Logic Script...");
+                var logicScript = File.ReadAllText(@"Workflows\SqlStore\SqlWorkflowInstanceStoreLogic.sql");
+                var resultL = server.ConnectionContext.ExecuteNonQuery(logicScript);
+                Writer.WriteLine($"Completed Logic Script: {resultL}");
+            }
         }
 
         [CommandLine(Group = "Request Management Configuration")]
@@ -87,12 +90,15 @@ namespace VConnect
             }.ConnectionString;
             var applyScript = File.ReadAllText(@"Workflows\SqlTracking\Tracking_Schema.sql");
 
-            Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(new SqlConnection(connectionString)));
+            using (var connection = new SqlConnection(connectionString))
+            {
+                Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(connection));
 
-            Writer.WriteLine("Executing Schema Creation Script...");
+                Writer.WriteLine("Executing Schema Creation Script...");
 
-            var result = server.ConnectionContext.ExecuteNonQuery(applyScript);
-            Writer.WriteLine($"Completed Schema Creation Script: {result}");
+                var result = server.ConnectionContext.ExecuteNonQuery(applyScript);
+                Writer.WriteLine($"Completed Schema Creation Script: {result}");
+            }
         }
 
         [CommandLine(Group = "License")]
