@@ -36,6 +36,12 @@ namespace VConnect.Wap
                 .Result
                 .TemplateDefs
                 .FirstOrDefault(t => t.VMTemplateId == vmTemplateId);
+            if (template == null)
+            {
+                Writer.WriteLine($"\tVM Template '{vmTemplateId}' Not Found.");
+                Console.ResetColor();
+                return;
+            }
             Writer.WriteLine("\tParsing VM Template..");
             var parameterValues = new SelbeLix.WAP.Common.ParameterValues();
 

@@ -83,6 +83,11 @@ namespace VConnect.Wap
             // connection whose Id equals subscriptionConnectionId. They are not the argument
             // itself.
             var subConn = c.GetSubscriptionConnections(SubscriptionId).Result.FirstOrDefault(d => d.Id == subscriptionConnectionId);
+            if (subConn == null)
+            {
+                Writer.WriteLine($"Subscription Connection '{subscriptionConnectionId}' Not Found.");
+                return;
+            }
 
             var r = c.CreateVirtualMachineAsync(SubscriptionId, new CreateVMConfigInput
             {
@@ -181,6 +186,11 @@ namespace VConnect.Wap
             var c = GetTenantClient();
             var r = c.GetVirtualMachineAsync(SubscriptionId, vmConfigId).Result;
             var command = r.CustomCommands.FirstOrDefault(cmd => cmd.CommandId == commandId);
+            if (command == null)
+            {
+                Writer.WriteLine($"Custom Command '{commandId}' Not Found.");
+                return;
+            }
             Writer.WriteLine(ObjectHelper.GetList(command));
             Writer.WriteLine("\tCommand Parameters:");
             var cmdParams = new ParameterValues();
@@ -231,7 +241,13 @@ namespace VConnect.Wap
             };
             if (string.IsNullOrEmpty(parameterFileName))
             {
-                parameterFileName = $"{r.CustomCommands.FirstOrDefault(cmd => cmd.CommandId == commandId).name}-parameters.json";
+                var command = r.CustomCommands.FirstOrDefault(cmd => cmd.CommandId == commandId);
+                if (command == null)
+                {
+                    Writer.WriteLine($"Custom Command '{commandId}' Not Found.");
+                    return;
+                }
+                parameterFileName = $"{command.name}-parameters.json";
             }
             var paramValues = new ParameterValues();
             // The file is read as the same JSON array of ParamVal objects that
@@ -276,10 +292,10 @@ namespace VConnect.Wap
                 SnapshotId = snapshotId,
                 SnapshotName = name
             };
-            // This waits at most 45 seconds for the removal. "Completed" is printed once the wait
-            // ends, whether or not the task has finished.
-            c.RemoveVMSnapshotAsync(SubscriptionId, snapshotInput).Wait(TimeSpan.FromSeconds(45));
-            Writer.WriteLine("Completed");
+            // This waits at most 45 seconds for the removal. "Completed" is printed only if the
+            // removal finished in that time.
+            var completed = c.RemoveVMSnapshotAsync(SubscriptionId, snapshotInput).Wait(TimeSpan.FromSeconds(45));
+            Writer.WriteLine(completed ? "Completed" : "Not completed within 45 seconds");
         }
 
         [CommandLine(Group = "Virtual Machines")]
@@ -292,8 +308,8 @@ namespace VConnect.Wap
             };
             // The same 45-second bound applies here. Only VMConfigId is set on the input, which is
             // enough to identify the VM whose snapshots are all removed.
-            c.RemoveAllVMSnapshotsAsync(SubscriptionId, vmInput).Wait(TimeSpan.FromSeconds(45));
-            Writer.WriteLine("Completed");
+            var completed = c.RemoveAllVMSnapshotsAsync(SubscriptionId, vmInput).Wait(TimeSpan.FromSeconds(45));
+            Writer.WriteLine(completed ? "Completed" : "Not completed within 45 seconds");
         }
 
 
