@@ -9,27 +9,14 @@ using System.Linq;
 using System.Reflection;
 
 
-/// <summary>  Namespace   VConnect   </summary> 
 namespace VConnect
 {
-    /// <summary>  Class   CommandLineBase     </summary> 
     public class CommandLineBase : ICommandLine
     {
         private TextWriter writer;
-        private bool _exportToCsv;
 
         [CommandLineSwitch]
-        public bool ExportToCsv
-        {
-            get
-            {
-                return _exportToCsv;
-            }
-            set
-            {
-                _exportToCsv = value;
-            }
-        }
+        public bool ExportToCsv { get; set; }
 
         [CommandLineSwitch]
         public string ExportToFileName { get; set; }
@@ -131,53 +118,50 @@ namespace VConnect
         /// </summary>
         public IEnumerable<string> ExportCSV<T>(IEnumerable<T> list, params string[] ignoreProps)
         {
-            Type type = typeof(T);
-            PropertyInfo[] props = type.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty);
-            string rowStr = "";
-            PropertyInfo[] array = props;
-            for (int i = 0; i < array.Length; i++)
+            PropertyInfo[] props = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty);
+            string header = "";
+            for (int i = 0; i < props.Length; i++)
             {
-                PropertyInfo prop = array[i];
+                PropertyInfo prop = props[i];
                 if (!ignoreProps.Contains<string>(prop.Name))
                 {
                     // Commas go between names, placed as in the rows below. For properties A and
                     // B the header is "A,B".
-                    rowStr += prop.Name;
-                    if (i < array.Length - 1)
+                    header += prop.Name;
+                    if (i < props.Length - 1)
                     {
-                        rowStr += ",";
+                        header += ",";
                     }
                 }
             }
-            yield return rowStr;
+            yield return header;
             foreach (T obj in list)
             {
-                string rowStr2 = "";
+                string row = "";
                 for (int j = 0; j < props.Length; j++)
                 {
-                    PropertyInfo prop2 = props[j];
-                    if (!ignoreProps.Contains<string>(prop2.Name))
+                    PropertyInfo prop = props[j];
+                    if (!ignoreProps.Contains<string>(prop.Name))
                     {
-                        object propVal = prop2.GetValue(obj);
-                        if (prop2.PropertyType == typeof(string))
+                        object propVal = prop.GetValue(obj);
+                        if (prop.PropertyType == typeof(string))
                         {
                             // String values are quoted and nulls become "" for strings or nothing
                             // for other types.
-                            rowStr2 = rowStr2 + "\"" + ((propVal != null) ? propVal.ToString() : "") + "\"";
+                            row = row + "\"" + ((propVal != null) ? propVal.ToString() : "") + "\"";
                         }
                         else
                         {
-                            rowStr2 += (propVal != null ? propVal.ToString() : "");
+                            row += (propVal != null ? propVal.ToString() : "");
                         }
                         if (j < props.Length - 1)
                         {
-                            rowStr2 += ",";
+                            row += ",";
                         }
                     }
                 }
-                yield return rowStr2;
+                yield return row;
             }
-            yield break;
         }
 
         public void Print(IEnumerable<string> rows)

@@ -29,9 +29,8 @@ namespace VConnect
                     continue;
                 }
 
-                // This string is what Type.ToString gives for List<string>. A null list prints as
-                // an empty value, for example "Tags: ".
-                if (properties[i].PropertyType.ToString() == "System.Collections.Generic.List`1[System.String]")
+                // A null list prints as an empty value, for example "Tags: ".
+                if (properties[i].PropertyType == typeof(List<string>))
                 {
                     var parameterData = properties[i].GetValue(obj) as List<string> ?? new List<string>();
                     str.AppendLine(properties[i].Name + ": " + string.Join(", ", parameterData));

@@ -6,10 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
-/// <summary>  Namespace   VConnect   </summary> 
 namespace VConnect
 {
-    /// <summary>  Class   Program     </summary> 
     class Program
     {
         static void Main(string[] args)
