@@ -43,12 +43,12 @@ namespace VConnect
 		{
 			// The tenant client resolves the subscription connection, while the deployment itself
 			// goes through the admin client.
-			var tclient = this.GetTenantClient();			
+			var tenantClient = this.GetTenantClient();			
 			var paramValues = new ParameterValues() {
 				Values = JsonConvert.DeserializeObject<List<ParamVal>>(File.ReadAllText(parametersFile)) };
 			// Null when no connection has this Id, which makes the initializer below throw
 			// NullReferenceException.
-			var connection = tclient.GetSubscriptionConnections(subscriptionId).Result.FirstOrDefault(c => c.Id == subscriptionConnectionId);
+			var connection = tenantClient.GetSubscriptionConnections(subscriptionId).Result.FirstOrDefault(c => c.Id == subscriptionConnectionId);
 			var configInput = new CreateVMConfigInput()
 			{
 				VMTemplateId = vmTemplateId,
@@ -63,12 +63,12 @@ namespace VConnect
             var adminClient = this.GetAdminClient();
 
 			// Passed on as raw text and not parsed here.
-			string tJson = File.ReadAllText(operationsTemplateFile);
+			string operationsTemplateJson = File.ReadAllText(operationsTemplateFile);
 		 
 			var input = new AdminDeployVmInput() {
 				 SubscriptionId = subscriptionId,
 				 VmConfigInput = configInput,
-				 OperationsTemplateJson = tJson
+				 OperationsTemplateJson = operationsTemplateJson
 			 };
 
             // Blocks on the task, so a failed call surfaces as an AggregateException.

@@ -61,7 +61,7 @@ namespace VConnect
 
             using (var connection = new SqlConnection(connectionString))
             {
-                Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(connection));
+                Server server = new Server(new ServerConnection(connection));
 
                 Writer.WriteLine("Executing Schema Creation Script...");
 
@@ -73,8 +73,8 @@ namespace VConnect
 
                 Writer.WriteLine("\r\nExecuting Logic Script...");
                 var logicScript = File.ReadAllText(@"Workflows\SqlStore\SqlWorkflowInstanceStoreLogic.sql");
-                var resultL = server.ConnectionContext.ExecuteNonQuery(logicScript);
-                Writer.WriteLine($"Completed Logic Script: {resultL}");
+                var logicResult = server.ConnectionContext.ExecuteNonQuery(logicScript);
+                Writer.WriteLine($"Completed Logic Script: {logicResult}");
             }
         }
 
@@ -92,7 +92,7 @@ namespace VConnect
 
             using (var connection = new SqlConnection(connectionString))
             {
-                Microsoft.SqlServer.Management.Smo.Server server = new Microsoft.SqlServer.Management.Smo.Server(new ServerConnection(connection));
+                Server server = new Server(new ServerConnection(connection));
 
                 Writer.WriteLine("Executing Schema Creation Script...");
 
@@ -108,9 +108,9 @@ namespace VConnect
             // becomes "QUI=".
             var hwId = HardwareIdGenerator.Value();
 
-            var Actext = Convert.ToBase64String(Encoding.UTF8.GetBytes(hwId));
+            var activationText = Convert.ToBase64String(Encoding.UTF8.GetBytes(hwId));
             Writer.WriteLine("ActivationText:");
-            Writer.WriteLine(Actext);
+            Writer.WriteLine(activationText);
         }
 
         [CommandLine(Group = "License")]

@@ -28,13 +28,12 @@ namespace VConnect.Wap
         public void ListAzureResourceGroups(long resourceGroupId, int subscriptionConnectionId)
         {
             Writer.WriteLine("ListAzureResourceGroups:");
-            // The result holds resource groups, despite the variable name. Every group's Tags is
-            // enumerated without a null check, so a group with null Tags throws here, unlike the
-            // guarded tag loops in the image commands.
-            var vms = GetTenantClient()
+            // Every group's Tags is enumerated without a null check, so a group with null Tags
+            // throws here, unlike the guarded tag loops in the image commands.
+            var resourceGroups = GetTenantClient()
                 .GetAzureResourceGroups(SubscriptionId, resourceGroupId, subscriptionConnectionId)
                 .Result;
-            foreach(var rg in vms)
+            foreach(var rg in resourceGroups)
             {
                 Writer.WriteLine($"{rg.Name} [{rg.Status} , {rg.Location}]");
                 Writer.WriteLine("\t Tags");
@@ -99,12 +98,12 @@ namespace VConnect.Wap
         public void ListArmTemplateParamDef(long templateId)
         {
             Writer.WriteLine("ListArmTemplateParamDef:");
-            var rParamDef = GetTenantClient().GetArmTemplateParameters(SubscriptionId, templateId)
+            var parameters = GetTenantClient().GetArmTemplateParameters(SubscriptionId, templateId)
                 .Result;
             Writer.WriteLine($"Parameters for ResourceTemplateId: {templateId}");
             // Parameters of type "Option" also print their OptionValues, as handled in
             // WriteOutput.
-            WriteOutput(rParamDef);
+            WriteOutput(parameters);
         }
         [CommandLine(Group = "Subscription")]
         public void CreateArmTemplateParametersFile(long templateId, string fileName = null)
@@ -173,10 +172,10 @@ namespace VConnect.Wap
         [CommandLine(Group = "Subscription")]
         public void ListTenantArmTemplates()
         {
-            var rList = GetTenantClient().ListTenantArmTemplates(SubscriptionId).Result;
-            foreach (var r in rList)
+            var templates = GetTenantClient().ListTenantArmTemplates(SubscriptionId).Result;
+            foreach (var template in templates)
             {
-                Writer.WriteLine($"Name: {r.Name}, Template Id: {r.ResourceTemplateId}");
+                Writer.WriteLine($"Name: {template.Name}, Template Id: {template.ResourceTemplateId}");
             }
             Writer.WriteLine("\r\n You can get template details with GetTenantArmTemplate [templateId]");
         }
@@ -233,10 +232,10 @@ namespace VConnect.Wap
         public void ListAzureLocations(int subscriptionConnectionId)
         {
             Writer.WriteLine("ListAzureLocations:");
-            var templates = GetTenantClient().GetAzureLocations(SubscriptionId, subscriptionConnectionId)
+            var locations = GetTenantClient().GetAzureLocations(SubscriptionId, subscriptionConnectionId)
                 .Result;
 
-            foreach (var t in templates)
+            foreach (var t in locations)
             {
                 Writer.WriteLine($"{t.Name} --> Display Name: {t.DisplayName}");
             }
@@ -251,11 +250,11 @@ namespace VConnect.Wap
             if (publisher == null) throw new ArgumentNullException(nameof(publisher));
 
             Writer.WriteLine("ListAzureVmImages:");
-            var templates = GetTenantClient().ListAzureVmImageResources(SubscriptionId, subscriptionConnectionId, location, 
+            var images = GetTenantClient().ListAzureVmImageResources(SubscriptionId, subscriptionConnectionId, location, 
                 publisher, offer, sku)
                 .Result;
 
-            foreach (var t in templates)
+            foreach (var t in images)
             {
                 Writer.WriteLine($"{t.Name} --> Location: {t.Location}, Id: {t.Id}");
                 if (t.Tags != null && t.Tags.Count > 0)
@@ -332,14 +331,14 @@ namespace VConnect.Wap
         public void ListRepositoryArmTemplatesCompanies(string companyNameContains = null)
         {
             Writer.WriteLine("ListRepositoryArmTemplatesCompanies:");
-            var templates = GetTenantClient().ListRepositoryArmTemplatesCompanies(SubscriptionId,companyNameContains)
+            var companies = GetTenantClient().ListRepositoryArmTemplatesCompanies(SubscriptionId,companyNameContains)
                 .Result;
             int i = 0;
-            foreach (var t in templates)
+            foreach (var company in companies)
             {
                 // Numbering starts at 1 and is for display only. It is not an id accepted by any
                 // command.
-                Writer.WriteLine($"{++i}: {t}");
+                Writer.WriteLine($"{++i}: {company}");
             }
         }
 
@@ -365,12 +364,12 @@ namespace VConnect.Wap
         public void ListAzureResources(string azureResourceGroup)
         {
             Writer.WriteLine("ListAzureResources:");
-            var vms = GetTenantClient()
+            var resources = GetTenantClient()
                 .GetAzureResources(SubscriptionId, azureResourceGroup)
                 .Result;
-            foreach(var j in vms)
+            foreach(var resource in resources)
             {
-                Writer.WriteLine($"{j.Name} --> Type: {j.Type}");
+                Writer.WriteLine($"{resource.Name} --> Type: {resource.Type}");
             }
         }
 
@@ -439,9 +438,9 @@ namespace VConnect.Wap
             return template;
         }
 
-        private void WriteOutput(ParametersList rParamDef)
+        private void WriteOutput(ParametersList parameters)
         {
-            foreach (Parameter param in rParamDef)
+            foreach (Parameter param in parameters)
             {
                 Writer.WriteLine($"\tName: '{param.Name}'. \tType: '{param.Type}'. \tDefault: '{param.DefaultValue}'");
                 // The match is exact and case-sensitive. OptionValues is enumerated without a null

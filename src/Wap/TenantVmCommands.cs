@@ -49,19 +49,19 @@ namespace VConnect.Wap
                     Console.ResetColor();
                     foreach (var cat in s.Categories)
                     {
-                    	Writer.WriteLine($"\tCategory: {cat.CategoryName}.");
+                        Writer.WriteLine($"\tCategory: {cat.CategoryName}.");
 
-                    	foreach (var param in cat.Parameters)
-                    	{
-                    	    // Only parameters that are configurable, required and have no default
-                    	    // are listed. These are the values the parameters file passed to
-                    	    // TenantCreateVm must supply, so optional ones and ones with defaults
-                    	    // are left out.
-                    	    if (param.IsConfigurable && param.Validation.Required && string.IsNullOrWhiteSpace(param.DefaultValue))
-    	                    {
-	    		   	                Writer.WriteLine($"\t\tName: '{param.Name}'. Type: '{param.Type}'. Desc: '{param.Description}'. Default: '{param.DefaultValue}'");
-    	                    }
-                    	}
+                        foreach (var param in cat.Parameters)
+                        {
+                            // Only parameters that are configurable, required and have no default
+                            // are listed. These are the values the parameters file passed to
+                            // TenantCreateVm must supply, so optional ones and ones with defaults
+                            // are left out.
+                            if (param.IsConfigurable && param.Validation.Required && string.IsNullOrWhiteSpace(param.DefaultValue))
+                            {
+                                Writer.WriteLine($"\t\tName: '{param.Name}'. Type: '{param.Type}'. Desc: '{param.Description}'. Default: '{param.DefaultValue}'");
+                            }
+                        }
                     }
                     Writer.WriteLine("------------------------------------------------------------------------------");
                 }
@@ -148,15 +148,15 @@ namespace VConnect.Wap
             // The power request carries the VM's name, host and host server URL, so the VM record
             // is read first. The request's SubscriptionId comes from that record's Subscription_Id
             // rather than from the command's SubscriptionId.
-            var r0 = c.GetVirtualMachineAsync(SubscriptionId, vmConfigId).Result;
+            var vm = c.GetVirtualMachineAsync(SubscriptionId, vmConfigId).Result;
             var input = new VMOperationInput
             {
                 VMConfigId = vmConfigId,
                 Operation = operation,
-                VMName = r0.VMName,
-                HostName = r0.HostName,
-                HostServerUrl = r0.HostServerUrl,
-                SubscriptionId = r0.Subscription_Id
+                VMName = vm.VMName,
+                HostName = vm.HostName,
+                HostServerUrl = vm.HostServerUrl,
+                SubscriptionId = vm.Subscription_Id
             };
             var r = c.TenantVMPowerOperationAsync(SubscriptionId, input).Result;
             Writer.WriteLine(ObjectHelper.GetList(r));
@@ -196,16 +196,16 @@ namespace VConnect.Wap
             var cmdParams = new ParameterValues();
             // Only configurable parameters go into the generated file. Each is seeded with its
             // default value, so the user edits values in place before running the command.
-            foreach (var pri in command.ParamDef.GetParamsDict())
+            foreach (var parameter in command.ParamDef.GetParamsDict())
             {
-                if (pri.Value.IsConfigurable)
+                if (parameter.Value.IsConfigurable)
                 {
-                    Writer.WriteLine($"\tFound Configurable Parameter: {pri.Value.Name}");
+                    Writer.WriteLine($"\tFound Configurable Parameter: {parameter.Value.Name}");
                     cmdParams.Values.Add(new ParamVal
                     {
-                        Name = pri.Value.Name,
-                        Type = pri.Value.Type,
-                        Value = pri.Value.DefaultValue
+                        Name = parameter.Value.Name,
+                        Type = parameter.Value.Type,
+                        Value = parameter.Value.DefaultValue
                     });
                 }
             }
