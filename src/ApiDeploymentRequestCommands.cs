@@ -394,14 +394,14 @@ namespace VConnect
         /// Builds a custom connection that holds one key/value pair. The default Guid id leaves Id
         /// unset, and the add-or-update call treats that as a new connection.
         /// </summary>
-        public Trisul.Workflows.Contracts.Models.Connections.Connection MapRMSCustomConnection(string name, string key, string value, Guid id = default(Guid))
+        public Connection MapRMSCustomConnection(string name, string key, string value, Guid id = default(Guid))
         {
-            var connection = new Trisul.Workflows.Contracts.Models.Connections.Connection()
+            var connection = new Connection()
             {
                 Name = name,
-                Type = Trisul.Workflows.Contracts.Models.Connections.ConnectionType.Custom,
+                Type = ConnectionType.Custom,
                 IsEncrypted = false,
-                CustomConnectionType = Trisul.Workflows.Contracts.Models.Connections.ConnectionType.Custom.ToString(),
+                CustomConnectionType = ConnectionType.Custom.ToString(),
             };
 
             // Guid.Empty is the sign that no id was given, so Id is assigned only for an update.
@@ -412,9 +412,9 @@ namespace VConnect
 
             // The single pair is stored as a JSON object, so key "k" with value "v" becomes
             // {"k":"v"}. Each call replaces all custom properties with this one pair.
-            var customProperities = new Dictionary<string, string> { { key, value } };
+            var customProperties = new Dictionary<string, string> { { key, value } };
 
-            connection.CustomPropertiesString = JsonConvert.SerializeObject(customProperities);
+            connection.CustomPropertiesString = JsonConvert.SerializeObject(customProperties);
 
             return connection;
         }
@@ -1458,12 +1458,12 @@ namespace VConnect
                                 if (existing != null)
                                 {
                                     Writer.WriteLine("\tUpdating existing user..");
-                                    client.UpdateUser(user).Wait();;
+                                    client.UpdateUser(user).Wait();
                                 }
                                 else
                                 {
                                     Writer.WriteLine("\tAdding new user..");
-                                    client.AddUser(user).Wait();;
+                                    client.AddUser(user).Wait();
                                 }
 
                                 Writer.WriteLine(string.Format("\t\tCompleted: {0}", userId));

@@ -104,24 +104,23 @@ namespace VConnect
                 // This is the fixed set of input parameters for the template, all under the
                 // "Basic" category of one section. Parameters with an empty default and IsRequired
                 // true must be filled in when the template is used.
-                var inputParameterList = new List<SelbeLix.WAP.Common.ParameterIn>();
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = false, Name = "vmName", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "Standard_A1", IsConfigurable = true, IsRequired = true, Name = "vmSize", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "West US", IsConfigurable = true, IsRequired = true, Name = "location", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "storageAccountName", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "adminUsername", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "adminPassword", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "2012-R2-Datacenter", IsConfigurable = true, IsRequired = true, Name = "windowsOSVersion", SectionId = "Azure Windows VM Details" });
-                inputParameterList.Add(new SelbeLix.WAP.Common.ParameterIn() { CategoryId = "Basic", DefaultValue = "VNet", IsConfigurable = true, IsRequired = false, Name = "NetworkName", SectionId = "Azure Windows VM Details" });
+                var inputParameterList = new List<ParameterIn>();
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = false, Name = "vmName", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "Standard_A1", IsConfigurable = true, IsRequired = true, Name = "vmSize", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "West US", IsConfigurable = true, IsRequired = true, Name = "location", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "storageAccountName", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "adminUsername", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "", IsConfigurable = true, IsRequired = true, Name = "adminPassword", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "2012-R2-Datacenter", IsConfigurable = true, IsRequired = true, Name = "windowsOSVersion", SectionId = "Azure Windows VM Details" });
+                inputParameterList.Add(new ParameterIn() { CategoryId = "Basic", DefaultValue = "VNet", IsConfigurable = true, IsRequired = false, Name = "NetworkName", SectionId = "Azure Windows VM Details" });
                 
                 // Fetches the parameter definition registered for the template name used below,
                 // with 0 as the second argument. The same name, "VirtualMachineTemplate", is used
                 // when adding the template.
                 var paramDef = client.GetParamDef("VirtualMachineTemplate", 0).Result;
-                // The connection type is cast from the number 200, not taken from a named enum
-                // member. The template's display name comes from the connection name, and Wait
-                // blocks until the add completes or throws.
-                client.AddVMTemplateDefAsync(new VMTemplateDefIn() { ConnectionId = platform.ConnectionId, ConnectionType = (ConnectionTypeEnum)200, IsEnabled = true, Description = "Template For CSP Subscription", DisplayName = platform.ConnectionName, Name = "VirtualMachineTemplate", Platform = "Windows", ParametersIn = inputParameterList, TemplateParamDef = paramDef }).Wait();
+                // The template's display name comes from the connection name, and Wait blocks until
+                // the add completes or throws.
+                client.AddVMTemplateDefAsync(new VMTemplateDefIn() { ConnectionId = platform.ConnectionId, ConnectionType = ConnectionTypeEnum.AzureRM, IsEnabled = true, Description = "Template For CSP Subscription", DisplayName = platform.ConnectionName, Name = "VirtualMachineTemplate", Platform = "Windows", ParametersIn = inputParameterList, TemplateParamDef = paramDef }).Wait();
             }
         }
         #endregion //  CreateConnectionTemplates
